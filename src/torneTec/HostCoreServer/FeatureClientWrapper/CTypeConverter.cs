@@ -1,11 +1,21 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace torneTec.HostCoreServer.FeatureClientWrapper
 {
     public static partial class CvtlTypeConverter
     {
+        /// <summary>
+        /// Code page 1252 is not built into this runtime; the provider makes it available once for
+        /// both directions.
+        /// </summary>
+        static CvtlTypeConverter()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         /// <summary>
         /// converts a C-string to a managed string.
         /// </summary>
@@ -50,6 +60,65 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper
             // overload by value.
             InitializePrimalString(*(long*)primalString, managedString, encoding);
         }
+
+        /// <summary>
+        /// Hands the managed string, encoded as ToManagedString decodes it, to the native string
+        /// body at the given address.
+        /// </summary>
+        private static unsafe void InitializePrimalString(long primalString, string managedString, StringEncoding encoding)
+        {
+            byte[] bytes = GetEncoding(encoding).GetBytes(managedString);
+            fixed (byte* p_bytes = bytes)
+            {
+                NativeMethods.AssignPrimalString((void*)primalString, p_bytes, bytes.Length);
+            }
+        }
+
+        /// <summary>
+        /// The byte count before the terminator: one zero byte, or for UTF-16 a zero 16-bit unit.
+        /// </summary>
+        private static unsafe int GetRelevantBytes(sbyte* p_primalString, StringEncoding encoding)
+        {
+            int relevantBytes = 0;
+            if (encoding == StringEncoding.SE_UTF16)
+            {
+                while (((short*)p_primalString)[relevantBytes / 2] != 0)
+                {
+                    relevantBytes += 2;
+                }
+            }
+            else
+            {
+                while (p_primalString[relevantBytes] != 0)
+                {
+                    relevantBytes++;
+                }
+            }
+            return relevantBytes;
+        }
+
+        /// <summary>
+        /// The encoding that ToManagedString decodes with; code page 0 is the one the string
+        /// constructor takes without an explicit encoding.
+        /// </summary>
+        internal static Encoding GetEncoding(StringEncoding encoding)
+        {
+            switch (encoding)
+            {
+                case StringEncoding.SE_UTF8:
+                    return Encoding.UTF8;
+                case StringEncoding.SE_UTF16:
+                    return Encoding.Unicode;
+                case StringEncoding.SE_ASCII:
+                    return Encoding.ASCII;
+                case StringEncoding.SE_LOCALE:
+                    return Encoding.GetEncoding(0);
+                case StringEncoding.SE_CP1252:
+                    return Encoding.GetEncoding(1252);
+                default:
+                    return Encoding.UTF7;
+            }
+        }
     }
 
     /// <summary>
@@ -64,6 +133,25 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper
         private List<string> managedList;
         private unsafe sbyte** primalList;
         private StringEncoding encoding;
+
+        /// <summary>
+        /// Builds the native array of NUL-terminated strings in the given encoding.
+        /// </summary>
+        public unsafe StringListWrapper(IEnumerable<string> strings, StringEncoding encoding)
+        {
+            this.managedList = new List<string>(strings);
+            this.encoding = encoding;
+            primalList = (sbyte**)Marshal.AllocHGlobal(managedList.Count * sizeof(sbyte*));
+            for (int i = 0; i < managedList.Count; i++)
+            {
+                byte[] bytes = CvtlTypeConverter.GetEncoding(encoding).GetBytes(managedList[i]);
+                // Two zero bytes end the string in every encoding, UTF-16 included.
+                IntPtr primal = Marshal.AllocHGlobal(bytes.Length + 2);
+                Marshal.Copy(bytes, 0, primal, bytes.Length);
+                Marshal.WriteInt16(primal, bytes.Length, 0);
+                primalList[i] = (sbyte*)primal;
+            }
+        }
 
         public IEnumerable<string> ManagedList
         {
@@ -86,6 +174,19 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper
             get
             {
                 return managedList.Count;
+            }
+        }
+
+        private unsafe void DeletePrimalList()
+        {
+            if (primalList != null)
+            {
+                for (int i = 0; i < managedList.Count; i++)
+                {
+                    Marshal.FreeHGlobal((IntPtr)primalList[i]);
+                }
+                Marshal.FreeHGlobal((IntPtr)primalList);
+                primalList = null;
             }
         }
 

@@ -26,6 +26,60 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper
         internal unsafe DsCHIMEventPacket* RawEventPacket;
         private object disposeLock;
         private bool disposed;
+        private unsafe DsCErrorListPool* errorList;
+
+        /// <summary>
+        /// Creates the native packet that a receive call fills; the error list takes the errors of
+        /// every later native call on the packet.
+        /// </summary>
+        internal unsafe HifMgrEventPacket(DsCErrorListPool* errList)
+        {
+            disposeLock = new object();
+            errorList = errList;
+            DsCHIMEventPacket* packet;
+            Module1.DsHIM_createEventPacket(errList, &packet);
+            RawEventPacket = packet;
+        }
+
+        ~HifMgrEventPacket()
+        {
+            Dispose(false);
+        }
+
+        /// <summary>
+        /// Returns the bytes of the parameter, or null when the native packet does not carry it.
+        /// Every parameter fits into 8 bytes.
+        /// </summary>
+        public override unsafe byte[] GetParameter(uint parameterId)
+        {
+            byte[] value = new byte[8];
+            uint size = (uint)value.Length;
+            fixed (byte* p_value = value)
+            {
+                if (Module1.DsHIM_getEventParameter(errorList, RawEventPacket, parameterId, p_value, &size) != 0)
+                {
+                    return null;
+                }
+            }
+            Array.Resize(ref value, (int)size);
+            return value;
+        }
+
+        /// <summary>
+        /// Destroys the native packet once, whichever path comes first.
+        /// </summary>
+        private unsafe void Destroy(bool disposing)
+        {
+            lock (disposeLock)
+            {
+                if (!disposed)
+                {
+                    Module1.DsHIM_destroyEventPacket(errorList, RawEventPacket);
+                    RawEventPacket = null;
+                    disposed = true;
+                }
+            }
+        }
 
         /// <summary>
         /// The true path runs from Dispose; the false path runs from the finalizer.
@@ -70,7 +124,7 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper
             }
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             // Suppressing finalization stops the native packet from being destroyed a second time.
             this.Dispose(true);

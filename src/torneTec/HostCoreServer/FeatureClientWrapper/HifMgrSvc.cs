@@ -31,6 +31,28 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper {
         }
 
         /// <summary>
+        /// Copies every device field of the native info; names are UTF-8 C strings, IP address and
+        /// subnet mask become dotted text.
+        /// </summary>
+        private static unsafe void InitHifMgrDeviceInfo(HostInterfaceManagerDeviceInfo info, DsHIMSDeviceInfo c_deviceInfo
+            , HostInterfaceManagerDeviceInfoType infoType) {
+            info.SystemName = CvtlTypeConverter.ToManagedString(c_deviceInfo.systemName, StringEncoding.SE_UTF8);
+            info.SystemId = c_deviceInfo.systemId;
+            info.BoardName = CvtlTypeConverter.ToManagedString(c_deviceInfo.boardName, StringEncoding.SE_UTF8);
+            info.SerialNumber = c_deviceInfo.serialNumber;
+            info.DsNumber = c_deviceInfo.dsNumber;
+            info.IpAddress = ConvertIpv4AddressToString(c_deviceInfo.ipAddress);
+            info.SubnetMask = ConvertIpv4AddressToString(c_deviceInfo.subnetMask);
+            info.InterfaceType = c_deviceInfo.interfaceType;
+            info.ProtocolType = c_deviceInfo.protocolType;
+            info.AliasName = CvtlTypeConverter.ToManagedString(c_deviceInfo.aliasName, StringEncoding.SE_UTF8);
+            info.DsCnHimVersion = c_deviceInfo.dsCnHimVersion;
+            info.AccessId = c_deviceInfo.accessId;
+            info.BoardType = CvtlTypeConverter.ToManagedString(c_deviceInfo.boardType, StringEncoding.SE_UTF8);
+            info.MacAddress = CvtlTypeConverter.ToManagedString(c_deviceInfo.macAddress, StringEncoding.SE_UTF8);
+        }
+
+        /// <summary>
         /// Reads the value from offset 0 in the machine's byte order (little-endian on usual
         /// hardware); the array must hold at least the type's size, for example 4 bytes for Int32.
         /// An unsupported T returns default(T) rather than throwing.

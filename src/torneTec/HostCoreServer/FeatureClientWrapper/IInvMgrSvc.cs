@@ -80,6 +80,53 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper {
         }
 
         /// <summary>
+        /// Writes the item as an element named after it: each parameter as an element with its
+        /// eight data, then the child items the same way. A failed native read throws.
+        /// </summary>
+        public unsafe void ParseItem(DsCErrorListPool* errList, DsCInventoryItem* item) {
+            sbyte* itemName;
+            uint parameterCount, childCount;
+            CheckNativeResult(Module1.DsInv_getItem(errList, item, &itemName, &parameterCount, &childCount));
+            this.writer.WriteStartElement(RemoveInvalidChars(ToText(itemName)));
+            for (uint position = 0; position < parameterCount; position++) {
+                sbyte* name, unit, typeName, value, description;
+                uint index;
+                int isModifiable, type, relevance;
+                CheckNativeResult(Module1.DsInv_getParameter(errList, item, position, &name, &index, &isModifiable,
+                    &unit, &type, &typeName, &value, &description, &relevance));
+                this.writer.WriteStartElement(RemoveInvalidChars(ToText(name)));
+                WriteXmlAttribute(INDEX, index);
+                WriteXmlAttribute(ISMODIFIABLE, isModifiable != 0);
+                WriteXmlAttribute(UNIT, ToText(unit));
+                WriteXmlAttribute(TYPE, type);
+                WriteXmlAttribute(TYPENAME, ToText(typeName));
+                WriteXmlValue(VALUE, ToText(value));
+                WriteXmlValue(DESCRIPTION, ToText(description));
+                WriteXmlValue(RELEVANCE, relevance);
+                this.writer.WriteEndElement();
+            }
+            for (uint position = 0; position < childCount; position++) {
+                DsCInventoryItem* child;
+                CheckNativeResult(Module1.DsInv_getChild(errList, item, position, &child));
+                ParseItem(errList, child);
+            }
+            this.writer.WriteEndElement();
+        }
+
+        /// <summary>
+        /// The native inventory holds its texts as UTF-8 C strings.
+        /// </summary>
+        private static unsafe string ToText(sbyte* text) {
+            return CvtlTypeConverter.ToManagedString(text, StringEncoding.SE_UTF8);
+        }
+
+        private static void CheckNativeResult(int result) {
+            if (result != 0) {
+                throw new InvalidOperationException($"Reading the native inventory failed with code {result}.");
+            }
+        }
+
+        /// <summary>
         /// Both the name and the value are cleaned. The value must not be null because ToString is
         /// called on it.
         /// </summary>
