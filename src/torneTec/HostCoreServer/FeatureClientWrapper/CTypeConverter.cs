@@ -141,10 +141,11 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper
         {
             this.managedList = new List<string>(strings);
             this.encoding = encoding;
+            Encoding primalEncoding = CvtlTypeConverter.GetEncoding(encoding);
             primalList = (sbyte**)Marshal.AllocHGlobal(managedList.Count * sizeof(sbyte*));
             for (int i = 0; i < managedList.Count; i++)
             {
-                byte[] bytes = CvtlTypeConverter.GetEncoding(encoding).GetBytes(managedList[i]);
+                byte[] bytes = primalEncoding.GetBytes(managedList[i]);
                 // Two zero bytes end the string in every encoding, UTF-16 included.
                 IntPtr primal = Marshal.AllocHGlobal(bytes.Length + 2);
                 Marshal.Copy(bytes, 0, primal, bytes.Length);
