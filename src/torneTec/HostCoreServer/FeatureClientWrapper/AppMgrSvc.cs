@@ -49,11 +49,15 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper
 
         /* constants for DsApplMan_state_t */
         public const uint FCW_STATE_ALL = 0;        // Base File
-        public const uint FCW_STATE_REGISTERED = 0;     // Base File
-        public const uint FCW_STATE_READY = 0;     // Base File
-        public const uint FCW_STATE_RUNNING = 0;    // Base File
-        public const uint FCW_STATE_STOPPED = 0;    // Base File
-        public const uint FCW_STATE_TERMINATED = 0; // Base File
+        /// <summary>
+        /// 0 selects all states, as FCW_ALL_CORES selects all cores; each reported state has a
+        /// value of its own.
+        /// </summary>
+        public const uint FCW_STATE_REGISTERED = 1;     // Base File
+        public const uint FCW_STATE_READY = 2;     // Base File
+        public const uint FCW_STATE_RUNNING = 3;    // Base File
+        public const uint FCW_STATE_STOPPED = 4;    // Base File
+        public const uint FCW_STATE_TERMINATED = 5; // Base File
 
         /* constants for FCW_AdditionalFiles_t */
         public const uint FCW_AdditionalFiles_Replacing_Enable = 0; // File Collection
