@@ -160,14 +160,14 @@ internal struct DsCInventoryAddress {
 	/// pointers must be valid.
 	/// </summary>
 	[SpecialName]
-	public static unsafe void CopyAddress(DsCInventoryAddress* A_0, DsCInventoryAddress* A_1)
+	public static unsafe void CopyAddress(DsCInventoryAddress* target, DsCInventoryAddress* source)
 	{
-		Module1.cvk(A_0, A_1);
+		Module1.cvk(target, source);
 	}
 	[SpecialName]
-	public static unsafe void ReleaseAddress(DsCInventoryAddress* A_0)
+	public static unsafe void ReleaseAddress(DsCInventoryAddress* address)
 	{
-		Module1.cwh(A_0);
+		Module1.cwh(address);
 	}
 } /* Size=24 */
 
