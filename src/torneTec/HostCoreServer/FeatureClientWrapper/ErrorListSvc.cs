@@ -15,14 +15,12 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper
         /// </summary>
         public unsafe static IntPtr CreateErrorList()
         {
-            IntPtr error = new IntPtr(NativeMethods.AllocateErrorList(NativeMethods.GetDefaultAllocator(),
+            return new IntPtr(NativeMethods.AllocateErrorList(NativeMethods.GetDefaultAllocator(),
                 0u,
                 1u,
                 20u,
                 5u,
                 300u));
-
-            return error;
         }
         public unsafe static void ResetErrorList(IntPtr errorList)
         {

@@ -20,8 +20,7 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper {
         #region system_inventory interface
 
         public static unsafe FeatureCallResult DeleteRootHandle(IntPtr errorList, IntPtr invRootHandle) {
-            DsCErrorListPool* ptmpErrList = (DsCErrorListPool*)errorList.ToPointer();
-            return new FeatureCallResult(Module1.cvg(Module1.cvh(), ptmpErrList, (DsCInventoryRootHandle*)invRootHandle.ToPointer()));
+            return new FeatureCallResult(Module1.cvg(Module1.cvh(), (DsCErrorListPool*)errorList.ToPointer(), (DsCInventoryRootHandle*)invRootHandle.ToPointer()));
         }
         /// <summary>
         /// Releases the native address only when the pointer is not null; a null input still
@@ -29,8 +28,10 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper {
         /// </summary>
         public static unsafe FeatureCallResult DeleteInvAddress(IntPtr errorList, IntPtr dsInvAddress) {
             try {
-                DsCInventoryAddress* tmpInvAddress = (DsCInventoryAddress*)dsInvAddress.ToPointer();
-                void* tmpAddr = (tmpInvAddress != null) ? Module1.crr(tmpInvAddress, 1u) : null;
+                DsCInventoryAddress* invAddress = (DsCInventoryAddress*)dsInvAddress.ToPointer();
+                if (invAddress != null) {
+                    Module1.crr(invAddress, 1u);
+                }
             }
             catch (Exception ex) {
                 return new FeatureCallResult(ex);
@@ -50,7 +51,7 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper {
         /// writer is flushed but not closed, so the stream stays open.
         /// </summary>
         public static unsafe FeatureCallResult ConvertInventory(IntPtr errorList, IntPtr dsInvTreeItem, ref Stream mgtInvStream) {
-            DsCErrorListPool* ptmpErrList = (DsCErrorListPool*)errorList.ToPointer();
+            DsCErrorListPool* errList = (DsCErrorListPool*)errorList.ToPointer();
             try {
                 mgtInvStream = new MemoryStream();
                 XmlWriterSettings xmlSettings = new XmlWriterSettings()
@@ -59,7 +60,7 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper {
                 };
                 XmlWriter xmlWriter = XmlWriter.Create(mgtInvStream, xmlSettings);
                 InventoryConverter converter = new InventoryConverter(xmlWriter);
-                converter.ParseItem(ptmpErrList, (DsCInventoryItem*)dsInvTreeItem.ToPointer());
+                converter.ParseItem(errList, (DsCInventoryItem*)dsInvTreeItem.ToPointer());
                 // Flushing is required because the writer buffers its output; without it the
                 // stream can be empty or cut short.
                 xmlWriter.Flush();
