@@ -87,13 +87,11 @@ namespace torneTec.HostCoreServer.FeatureClientWrapper
         private void DestroyManaged()
         {
             Destroy(true);
-            return;
         }
 
         private void DestroyUnmanaged()
         {
             Destroy(false);
-            return;
         }
 
         /// <summary>
