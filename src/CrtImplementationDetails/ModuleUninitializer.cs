@@ -5,7 +5,7 @@ using System.Security;
 using System.Threading;
 using System.Collections;
 
-namespace b {
+namespace CrtImplementationDetails {
     /// <summary>
     /// The serialization constructor is kept so the exception can cross AppDomain boundaries.
     /// </summary>
